@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class PerfectDodge : MonoBehaviour
+{
+    private void OnTriggerStay2D(Collider2D other)
+    {
+        // 如果碰撞到的是不可击打部位、弹反判定或敌人本体则退出
+        if (other.CompareTag("solidStone") || other.CompareTag("parry") || other.CompareTag("Enemy"))
+        {
+            return;
+        }
+
+        // Runs on every physics step of overlap and restarts the clip at frame 0 each time.
+        // Requires Data in a parent.
+        gameObject.GetComponentInParent<Data>().PerfectDodge();
+    }
+}
