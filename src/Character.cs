@@ -82,7 +82,8 @@ public class Character : MonoBehaviour
 
     private void Update()
     {
-        inputDirection = inputControl.PlayerInput.Move.ReadValue<Vector2>();
+        // A held mobile move or run button stands in for the keyboard's direction.
+        inputDirection = mobileDirection.x != 0 ? mobileDirection : inputControl.PlayerInput.Move.ReadValue<Vector2>();
         // Running needs both the run input above 0.1 and nonzero horizontal input, so holding run
         // while standing still stays walking.
         isRunning = inputControl.PlayerInput.Run.ReadValue<float>() > 0.1f && inputDirection.x != 0;
@@ -112,8 +113,7 @@ public class Character : MonoBehaviour
     {
         if(target==null){return;}        
         float direction = target.transform.position.x - transform.position.x;
-        // Uses inputDirection only; mobileDirection set by the buttons below is not read here, so
-        // mobile walking moves only through whatever updates inputDirection.
+        // Uses inputDirection, which Update takes from the keyboard or from mobileDirection.
         rb.velocity = new Vector2(currentSpeed * inputDirection.x, rb.velocity.y);
 
         // When the target is exactly level in x, faceDir keeps its previous value.

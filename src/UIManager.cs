@@ -85,14 +85,6 @@ public class UIManager : MonoBehaviour
             enemyStatBar.OnHealthChange(data.currentHealth / data.maxHealth);
     }
 
-    private void Update()
-    {
-        if(Input.GetKeyDown(KeyCode.Escape))
-        {
-            TogglePausePanel();
-        }
-    }
-
     public void TurnOffGuide()
     {
         guidePanel.SetActive(false);
