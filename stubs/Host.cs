@@ -232,7 +232,7 @@ namespace UnityEngine
             suspend = true;
             GameObject Copy(GameObject src, Transform p)
             {
-                var go = new GameObject(p == null || src == original ? src.name + "(Clone)" : src.name) { tag = src.tag, layer = src.layer };
+                var go = new GameObject(src == original ? src.name + "(Clone)" : src.name, src.transform is RectTransform ? new[] { typeof(RectTransform) } : new Type[0]) { tag = src.tag, layer = src.layer };
                 if (!src.activeSelf) go.SetActive(false);
                 map[src] = go;
                 map[src.transform] = go.transform;
@@ -253,6 +253,8 @@ namespace UnityEngine
                 for (var t = pair.Key.GetType(); t != typeof(Component); t = t.BaseType)
                     foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
+                        // Only what Unity serializes is copied; the rest keeps its initialiser, events their own object.
+                        if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized || typeof(UnityEventBase).IsAssignableFrom(f.FieldType)) continue;
                         var v = f.GetValue(pair.Key);
                         f.SetValue(pair.Value, v != null && map.TryGetValue(v, out var mapped) ? mapped : v);
                     }
