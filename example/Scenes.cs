@@ -38,13 +38,13 @@ public static class Scenes
         public static readonly Vector2 FeetAt = new Vector2(0, -30), FeetSize = new Vector2(20, 10);
         public static readonly Vector2 CheckBottom = new Vector2(0, -35), CheckLeft = new Vector2(-18, 0), CheckRight = new Vector2(18, 0);
         public const float Mass = 1, GravityScale = 25, CheckRadius = 3;
-        public const float Invulnerable = 0.4f, FrozeTime = 3, ParryTime = 5;              // Data
+        public const float Invulnerable = 0.5f, FrozeTime = 3, ParryTime = 5;              // Data
         public const float FadeTime = 0.2f, RestoreFadeTime = 0.3f, MinAlpha = 0.3f;       // AlphaController
 
         // Player (Character): a jump lasts about 1 s (2 * 125 / (9.81 * 25)).
         public const float PlayerHealth = 100, WalkSpeed = 60, RunSpeed = 120, JumpForce = 125, EvadeForce = 120, AppelForce = 100, HurtForce = 60;
         // Enemy (WuKong2): runs from 100 units, walks from 80, backs off within 50, combos under 80.
-        public const float EnemyHealth = 300, EnemyWalk = 50, EnemyRun = 110, EnemyHurtForce = 40, EnemyEvadeForce = 80, EnemyAppelForce = 60;
+        public const float EnemyHealth = 300, EnemyWalk = 50, EnemyRun = 100, EnemyHurtForce = 40, EnemyEvadeForce = 80, EnemyAppelForce = 60;
         public static readonly Vector2 EnemyCheckSize = new Vector2(60, 70);
         public const float EnemyCheckDistance = 60;
         public const int EnemyAttackLayer = 1 << 0;        // the gizmo's attackLayer: the bodies' Default layer
@@ -307,7 +307,8 @@ public static class Scenes
             var state = Clip(eAnim, m, Hit(e, m, s), New<EnemyParryFinish>(), V.BodyBack);
             if (V.BodyOff.Contains(m.State)) state.Active(eParry, 0, V.GuardParryTo);
         }
-        eAnim.AddState("solidStone", V.StoneClip, false, New<EnemySpellFinish>()).Active(eStone, V.StoneFrom, V.StoneTo);
+        eAnim.AddState("solidStone", V.StoneClip, false, New<EnemySpellFinish>()).Active(eStone, V.StoneFrom, V.StoneTo)
+            .Event(V.StoneFrom, () => e.GetComponent<BoxCollider2D>().enabled = false);   // EnemySpellFinish turns it back on
         eAnim.AddState("appel", V.EnemyAppelClip, false, New<EnemyEvadeFinish>()).Active(eParry, 0, V.ParryTo);
         eAnim.AddState("evadeFront", V.EnemyEvadeClip, false, New<EnemyEvadeFinish>());
         eAnim.AddState("evadeBack", V.EnemyEvadeClip, false, New<EnemyEvadeFinish>());
@@ -417,6 +418,7 @@ public static class Scenes
         pData.OnDie.AddListener(ch.PlayerDead);
         pData.OnDie.AddListener(wk.PlayerDie);
         pData.OnDie.AddListener(() => gameOver.SetActive(true));
+        pData.OnDie.AddListener(time.StopTimer);
         pData.OnDie.AddListener(time.DonotDisplayTime);
         pData.OnParry.AddListener(parryLight.ActivateParryLight);
         pData.OnKnockOut.AddListener(ch.BeKnockOut);
