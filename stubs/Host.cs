@@ -254,7 +254,7 @@ namespace UnityEngine
                     foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
                         // Only what Unity serializes is copied; the rest keeps its initialiser, events their own object.
-                        if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized || typeof(UnityEventBase).IsAssignableFrom(f.FieldType)) continue;
+                        if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || typeof(UnityEventBase).IsAssignableFrom(f.FieldType)) continue;
                         var v = f.GetValue(pair.Key);
                         f.SetValue(pair.Value, v != null && map.TryGetValue(v, out var mapped) ? mapped : v);
                     }
