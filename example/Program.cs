@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using Cinemachine;
 using TMPro;
@@ -95,10 +94,6 @@ public static class Session
         return sb.ToString();
     }
 
-    static object Field(object o, string name) =>
-        o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.GetValue(o)
-        ?? o.GetType().BaseType?.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(o);
-
     static string Flags(params (string name, bool on)[] flags) => string.Join(" ", flags.Where(f => f.on).Select(f => f.name));
 
     static string Body(Component c, Data data, Animator anim, Rigidbody2D rb)
@@ -128,13 +123,13 @@ public static class Session
                                 ("perfectDodge", player.isPerfectDodge), ("ground", player.physicsCheck.isGround)));
         var enemy = Object.FindObjectOfType<Enemy>();
         if (enemy)
-            sb.AppendLine($"enemy ({enemy.GetType().Name}, {Field(enemy, "currentState")?.GetType().Name}): {Body(enemy, enemy.data, enemy.anim, enemy.rb)} " +
+            sb.AppendLine($"enemy ({enemy.GetType().Name}, {Scenes.Get(enemy, "currentState")?.GetType().Name}): {Body(enemy, enemy.data, enemy.anim, enemy.rb)} " +
                           Flags(("hurt", enemy.isHurt), ("dead", enemy.isDead), ("attack", enemy.isAttack), ("heavy", enemy.isHeavyAttack),
                                 ("evade", enemy.isEvade), ("spell", enemy.isSpell), ("playerAttack", enemy.isPlayerAttack), ("training", enemy.trainingMode)));
         foreach (var spawner in OnScreen<Spawner>())
-            sb.AppendLine($"balls: {string.Join(" ", ((List<GameObject>)Field(spawner, "spawnedChildren")).Select(b => b.tag))}  combo {spawner.combo}");
+            sb.AppendLine($"balls: {string.Join(" ", ((List<GameObject>)Scenes.Get(spawner, "spawnedChildren")).Select(b => b.tag))}  combo {spawner.combo}");
         foreach (var spawner in OnScreen<SpawnerMobile>())
-            sb.AppendLine($"balls (mobile): {string.Join(" ", ((List<GameObject>)Field(spawner, "spawnedChildren")).Select(b => b.tag))}  combo {spawner.combo}");
+            sb.AppendLine($"balls (mobile): {string.Join(" ", ((List<GameObject>)Scenes.Get(spawner, "spawnedChildren")).Select(b => b.tag))}  combo {spawner.combo}");
         var open = Host.Objects.Where(g => g.activeInHierarchy && (g.name.EndsWith("Panel") || g.name.EndsWith("Tip") || g.name.EndsWith("Buttons"))).Select(g => g.name);
         sb.AppendLine($"open: {string.Join(", ", open)}");
         var ui = Object.FindObjectOfType<UIManager>();

@@ -612,8 +612,9 @@ public static class Scenes
         throw new MissingFieldException(o.GetType().Name, name);
     }
 
-    static object Get(object o, string name) => Field(o, name).GetValue(o);
-    static void Set(object o, string name, object value) => Field(o, name).SetValue(o, value);
+    /// <summary>A field of the object or its bases, private ones included (the host and tests read these too).</summary>
+    public static object Get(object o, string name) => Field(o, name).GetValue(o);
+    public static void Set(object o, string name, object value) => Field(o, name).SetValue(o, value);
 
     /// <summary>Fills every AudioClip field of a component with a placeholder clip named after the field.</summary>
     static void Clips(Component c)

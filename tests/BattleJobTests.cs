@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Cinemachine;
 using UnityEngine;
 using Xunit;
@@ -43,7 +42,7 @@ public class BattleJobTests
     static Enemy E => Object.FindObjectOfType<Enemy>();
     static AudioManager Audio => Object.FindObjectOfType<AudioManager>();
     static string Anim(Component c) => c.GetComponent<Animator>().CurrentState;
-    static string State(Enemy e) => typeof(Enemy).GetField("currentState", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(e).GetType().Name;
+    static string State(Enemy e) => Scenes.Get(e, "currentState").GetType().Name;
     static string Clip(AudioSource s) => s.isPlaying ? s.clip.name : "-";
     static float Distance => Mathf.Abs(E.transform.position.x - P.transform.position.x);
 
@@ -57,8 +56,7 @@ public class BattleJobTests
     /// <summary>The key of the first ball in the Windows row with one of the tags, and its tag.</summary>
     static (string key, string tag) Ball(params string[] tags)
     {
-        var row = ((List<GameObject>)typeof(Spawner).GetField("spawnedChildren", BindingFlags.Instance | BindingFlags.NonPublic)
-            .GetValue(Object.FindObjectOfType<Spawner>())).Select(b => b.tag).ToList();
+        var row = ((List<GameObject>)Scenes.Get(Object.FindObjectOfType<Spawner>(), "spawnedChildren")).Select(b => b.tag).ToList();
         int i = row.FindIndex(tags.Contains);
         Assert.True(i >= 0, $"no {string.Join("/", tags)} ball in the row: {string.Join(" ", row)}");
         return ("press " + (i + 1) % 10, row[i]);

@@ -188,7 +188,7 @@ public class JobTests
     {
         Start(35, "click Train", "wait 2");
         var spawner = Find<Spawner>();
-        var balls = (List<GameObject>)typeof(Spawner).GetField("spawnedChildren", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(spawner);
+        var balls = (List<GameObject>)Scenes.Get(spawner, "spawnedChildren");
         Assert.Equal(V.BatchCount, balls.Count);
         Do("wait 1.5");
         Assert.Equal(2 * V.BatchCount, balls.Count);

@@ -2,7 +2,6 @@
 // parts that several rigs share. The engine is static, so tests never run in parallel.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.Events;
@@ -74,17 +73,4 @@ static class Rig
         m.slashGuard2 = Box(40);
     }
 
-    static FieldInfo Field(object o, string name)
-    {
-        for (var t = o.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return f;
-        }
-        throw new MissingFieldException(o.GetType().Name, name);
-    }
-
-    /// <summary>A private field, read where the rule has no public trace.</summary>
-    public static object Get(object o, string name) => Field(o, name).GetValue(o);
-    public static void Set(object o, string name, object value) => Field(o, name).SetValue(o, value);
 }

@@ -194,15 +194,15 @@ public class RulesTests
         return s;
     }
 
-    static List<GameObject> Balls(Component s) => (List<GameObject>)Rig.Get(s, "spawnedChildren");
+    static List<GameObject> Balls(Component s) => (List<GameObject>)Scenes.Get(s, "spawnedChildren");
 
     /// <summary>Puts balls of the given tags in the row, as the spawn coroutine would.</summary>
     static List<GameObject> Fill(Component s, params string[] tags)
     {
-        var prefabs = (GameObject[])Rig.Get(s, "childPrefabs1");
-        var at = ((Transform)Rig.Get(s, "spawnPoint")).position;
+        var prefabs = (GameObject[])Scenes.Get(s, "childPrefabs1");
+        var at = ((Transform)Scenes.Get(s, "spawnPoint")).position;
         var row = tags.Select(t => UnityEngine.Object.Instantiate(prefabs.First(p => p.tag == t), at, Quaternion.identity, s.transform)).ToList();
-        Rig.Set(s, "spawnedChildren", row.ToList());
+        Scenes.Set(s, "spawnedChildren", row.ToList());
         return row;
     }
 
@@ -420,7 +420,7 @@ public class RulesTests
         return (e, target);
     }
 
-    static string State(Enemy e) => Rig.Get(e, "currentState").GetType().Name;
+    static string State(Enemy e) => Scenes.Get(e, "currentState").GetType().Name;
 
     [Theory]
     [InlineData(120, false, "EnemyRunState")]
