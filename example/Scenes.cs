@@ -120,8 +120,7 @@ public static class Scenes
         };
     }
 
-    /// <summary>The project's assets, made once per session and shared by the scenes as Unity assets are,
-    /// and the persistent managers that the battle scenes' events call.</summary>
+    /// <summary>The project's assets, made once per session and shared by the scenes as Unity assets are.</summary>
     sealed class Assets
     {
         public readonly VoidEvent afterLoaded = New<VoidEvent>(), newGame = New<VoidEvent>(), cameraShake = New<VoidEvent>(), pause = New<VoidEvent>(), setting = New<VoidEvent>();
@@ -134,8 +133,6 @@ public static class Scenes
         public readonly AudioMixer mixer = New<AudioMixer>();
         public readonly AudioClip music = AudioClip.Create("battle_music");
         public readonly GameObject[] balls = { Ball("slash"), Ball("stand"), Ball("jab"), Ball("ding"), Ball("solidStone") };
-        public CameraControl camera;
-        public AudioManager audio;
 
         public Assets() => mixer.SetFloat("MasterVolume", V.MasterVolumeDb);
 
@@ -181,26 +178,7 @@ public static class Scenes
         loader.fadeDuration = V.SceneFade;
         (loader.afterLoadedEvent, loader.newGameEvent, loader.fadeEvent, loader.loadEvent) = (s.afterLoaded, s.newGame, s.fade, s.load);
 
-        var audio = s.audio = Obj("AudioManager").AddComponent<AudioManager>();
-        (audio.PlayerFXEvent, audio.EnemyFXEvent, audio.UIFXEvent, audio.BGMEvent) = (s.playerFX, s.enemyFX, s.uiFX, s.bgm);
-        (audio.volumeEvent, audio.pauseEvent, audio.syncVolumeEvent, audio.mixer) = (s.volume, s.pause, s.syncVolume, s.mixer);
-        AudioSource Source(string name) => Obj(name, audio.transform).AddComponent<AudioSource>();
-        (audio.BGMSource, audio.PlayerFXSource, audio.EnemyFXSource, audio.UIFXSource) = (Source("BGM"), Source("PlayerFX"), Source("EnemyFX"), Source("UIFX"));
-        audio.BGMSource.clip = s.music;
-        audio.BGMSource.volume = V.BgmVolume;
-
         Obj("Main Camera").AddComponent<Camera>();
-        var rig = Obj("CameraControl");
-        rig.AddComponent<CinemachineConfiner2D>();
-        rig.AddComponent<CinemachineCameraOffset>();
-        rig.AddComponent<CinemachineRecomposer>();
-        var camera = s.camera = rig.AddComponent<CameraControl>();
-        camera.virtualCamera = rig.AddComponent<CinemachineVirtualCamera>();
-        camera.impulseSource = Obj("Impulse", rig.transform).AddComponent<CinemachineImpulseSource>();
-        camera.strongImpulseSource = Obj("StrongImpulse", rig.transform).AddComponent<CinemachineImpulseSource>();
-        (camera.zoomDuration, camera.maxOffsetY, camera.minOffsetY, camera.maxZoomScale, camera.minZoomScale) = (V.ZoomDuration, V.MaxOffsetY, V.MinOffsetY, V.MaxZoom, V.MinZoom);
-        (camera.cameraShakeEvent, camera.afterLoadedEvent) = (s.cameraShake, s.afterLoaded);
-
         var fadeCanvas = Canvas("FadeCanvas").gameObject.AddComponent<FadeCanvas>();
         fadeCanvas.fadeImage = Img("FadeImage", fadeCanvas.transform, V.Screen["Canvas"], Color.clear);
         fadeCanvas.fadeEvent = s.fade;
@@ -230,6 +208,27 @@ public static class Scenes
     static void Battle(Assets s, GameSceneEvent self)
     {
         bool training = self == s.train, guide = self == s.guide;
+        // The battle's own audio manager and camera rig, which its events call. The audio manager comes
+        // first so that it listens to the BGM event before BattleMusic raises it.
+        var audio = Obj("AudioManager").AddComponent<AudioManager>();
+        (audio.PlayerFXEvent, audio.EnemyFXEvent, audio.UIFXEvent, audio.BGMEvent) = (s.playerFX, s.enemyFX, s.uiFX, s.bgm);
+        (audio.volumeEvent, audio.pauseEvent, audio.syncVolumeEvent, audio.mixer) = (s.volume, s.pause, s.syncVolume, s.mixer);
+        AudioSource Source(string name) => Obj(name, audio.transform).AddComponent<AudioSource>();
+        (audio.BGMSource, audio.PlayerFXSource, audio.EnemyFXSource, audio.UIFXSource) = (Source("BGM"), Source("PlayerFX"), Source("EnemyFX"), Source("UIFX"));
+        audio.BGMSource.clip = s.music;
+        audio.BGMSource.volume = V.BgmVolume;
+
+        var rig = Obj("CameraControl");
+        rig.AddComponent<CinemachineConfiner2D>();
+        rig.AddComponent<CinemachineCameraOffset>();
+        rig.AddComponent<CinemachineRecomposer>();
+        var camera = rig.AddComponent<CameraControl>();
+        camera.virtualCamera = rig.AddComponent<CinemachineVirtualCamera>();
+        camera.impulseSource = Obj("Impulse", rig.transform).AddComponent<CinemachineImpulseSource>();
+        camera.strongImpulseSource = Obj("StrongImpulse", rig.transform).AddComponent<CinemachineImpulseSource>();
+        (camera.zoomDuration, camera.maxOffsetY, camera.minOffsetY, camera.maxZoomScale, camera.minZoomScale) = (V.ZoomDuration, V.MaxOffsetY, V.MinOffsetY, V.MaxZoom, V.MinZoom);
+        (camera.cameraShakeEvent, camera.afterLoadedEvent) = (s.cameraShake, s.afterLoaded);
+
         Box("Ground", null, V.GroundAt, V.GroundSize, false, V.Ground);
         Box("CameraBounce", null, V.BounceAt, V.BounceSize, true, V.Bounce, "Bounce");
         foreach (int side in new[] { -1, 1 })
@@ -432,16 +431,10 @@ public static class Scenes
         eData.OnFrozen.AddListener(_ => eAudio.PlayOnFrozenAudio());
         eData.BreakFrozen.AddListener(dingMark.HideDing);
         eData.BreakFrozen.AddListener(eAudio.PlayBreakFrozenAudio);
-        if (s.audio != null)
-        {
-            pData.OnDie.AddListener(s.audio.PlayerStopBGM);
-            eData.OnDie.AddListener(s.audio.EnemyStopBGM);
-        }
-        if (s.camera != null)
-        {
-            ch.cameraSizeChange.AddListener(s.camera.CameraZoom);
-            wk.cameraSizeChange.AddListener(s.camera.CameraZoom);
-        }
+        pData.OnDie.AddListener(audio.PlayerStopBGM);
+        eData.OnDie.AddListener(audio.EnemyStopBGM);
+        ch.cameraSizeChange.AddListener(camera.CameraZoom);
+        wk.cameraSizeChange.AddListener(camera.CameraZoom);
     }
 
     // ---- building blocks ----

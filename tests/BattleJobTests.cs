@@ -235,9 +235,11 @@ public class BattleJobTests
     [Fact]
     public void Job13_Sound_EachChannelPlaysOnItsSource_MusicFadesInToHalf_PauseVolumeReachesTheMixer()
     {
-        Play(1, "click Train");
+        Play(1, "click NewGame;wait 2;press escape;click BackToMenu;wait 2.5");
+        Assert.DoesNotContain(Host.Objects.SelectMany(g => g.GetComponents<AudioSource>()), s => s.isPlaying);   // silent in the menu
+        Do("click NewGame");
+        Assert.True(Until(() => Audio && Audio.BGMSource.isPlaying, 3));
         var audio = Audio;
-        Assert.True(Until(() => audio.BGMSource.isPlaying, 3));
         Assert.Equal("battle_music", audio.BGMSource.clip.name);
         Assert.InRange(audio.BGMSource.volume, 0.1f, 0.3f);                         // fading in
         Do("wait 0.4");
@@ -246,9 +248,10 @@ public class BattleJobTests
         Assert.Contains("player wk_jumpup playing", Do("wait 1;press space;show"));
         Do("press escape;set PauseVolume 0.3");
         Assert.Contains("mixer -50 dB", Do("show"));
-        Do("press escape");
+        Do("click BackToMenu;wait 2.5;" + Train);
 
-        var (p, e) = (P, E);                                                       // fight it out
+        var (p, e) = (P, E);                                                       // fight it out in Train
+        audio = Audio;
         var heard = new HashSet<string>();
         Assert.True(Until(() =>
         {
@@ -266,11 +269,10 @@ public class BattleJobTests
     [Fact]
     public void Job14_Camera_StartsAtMin_ZoomsInAndOutOverZoomDuration_StrongShakes_NewBoundsEachLoad()
     {
-        Play(1, "");
+        Play(1, Train);
         var camera = Object.FindObjectOfType<CameraControl>();
         var (offset, zoom, confiner) = (camera.GetComponent<CinemachineCameraOffset>(), camera.GetComponent<CinemachineRecomposer>(), camera.GetComponent<CinemachineConfiner2D>());
         Assert.Equal((V.MinOffsetY, V.MinZoom), (offset.m_Offset.y, zoom.m_ZoomScale));
-        Do(Train);
         var bounds = confiner.m_BoundingShape2D;
         Assert.Equal(("CameraBounce", "Train"), (bounds.name, Host.SceneOf(bounds.gameObject)));
         WalkTo(60);
@@ -288,6 +290,9 @@ public class BattleJobTests
 
         Do("press escape;click BackToMenu;wait 2.5;click NewGame;wait 2");
         Assert.True(bounds == null);                                                // Train's is gone
+        camera = Object.FindObjectOfType<CameraControl>();                          // Main's own rig, at the min again
+        Assert.Equal((V.MinOffsetY, V.MinZoom), (camera.GetComponent<CinemachineCameraOffset>().m_Offset.y, camera.GetComponent<CinemachineRecomposer>().m_ZoomScale));
+        confiner = camera.GetComponent<CinemachineConfiner2D>();
         Assert.Equal("Main", Host.SceneOf(confiner.m_BoundingShape2D.gameObject));
         Assert.Same(GameObject.FindGameObjectWithTag("Bounce").GetComponent<Collider2D>(), confiner.m_BoundingShape2D);
         NoErrors();

@@ -28,7 +28,7 @@ public class JobTests
     static void NoErrors() => Assert.DoesNotContain(log, line => line != null && line.Contains("Exception"));
 
     static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
-    static float Db() { Find<AudioManager>().mixer.GetFloat("MasterVolume", out float db); return db; }
+    static float Db() { (Find<AudioManager>() ? Find<AudioManager>().mixer : Find<MasterAudioManager>().mixer).GetFloat("MasterVolume", out float db); return db; }
     static string Clip(AudioSource s) => s.isPlaying ? s.clip.name : "-";
     static string[] Loaded() => Host.LoadedScenes.ToArray();
 
@@ -52,9 +52,9 @@ public class JobTests
     {
         Start(2, "click NewGame", "wait 0.6");
         var fade = Find<FadeCanvas>().fadeImage;
-        var confiner = Find<CameraControl>().GetComponent<CinemachineConfiner2D>();
         Assert.Equal(0, fade.color.a);                                   // no fade on a new game
         Do("wait 0.6");
+        Collider2D Bounds() => Find<CameraControl>().GetComponent<CinemachineConfiner2D>().m_BoundingShape2D;
         Assert.Equal(new[] { "Persistent", "Main" }, Loaded());
         Assert.Equal(0, fade.color.a);
         foreach (var d in new[] { Find<Character>().data, Find<Enemy>().data }) Assert.Equal(d.maxHealth, d.currentHealth);
@@ -62,7 +62,7 @@ public class JobTests
         Assert.Equal(1, ui.playerStatBar.healthImage.fillAmount);
         Assert.Equal(1, ui.enemyStatBar.healthImage.fillAmount);
         Assert.NotEqual("", Find<TimeManager>().timerText.text);         // newGameEvent started the timer too
-        Assert.Same(GameObject.FindGameObjectWithTag("Bounce").GetComponent<Collider2D>(), confiner.m_BoundingShape2D);
+        Assert.Same(GameObject.FindGameObjectWithTag("Bounce").GetComponent<Collider2D>(), Bounds());
 
         void FadedHop(string click, string scene)
         {
@@ -79,7 +79,7 @@ public class JobTests
         FadedHop("click BackToMenu", "Menu");
         Do("click Guide");
         FadedHop("click Train", "Guide");                               // Train asked mid-load: dropped
-        Assert.Same(GameObject.FindGameObjectWithTag("Bounce").GetComponent<Collider2D>(), confiner.m_BoundingShape2D);
+        Assert.Same(GameObject.FindGameObjectWithTag("Bounce").GetComponent<Collider2D>(), Bounds());
         FadedHop("click Back", "Menu");                                 // BackToPreviousScene
         FadedHop("click Train", "Train");
         Do("press escape", "click BackToMenu", "wait 2.5", "click Guide", "wait 2.5");
@@ -91,7 +91,7 @@ public class JobTests
     public void Job3_Settings_SliderShowsMixerVolume_SetHalfGivesMinus30Db()
     {
         Start(3);
-        Find<AudioManager>().mixer.SetFloat("MasterVolume", -40);       // as an earlier change left it
+        Find<MasterAudioManager>().mixer.SetFloat("MasterVolume", -40);       // as an earlier change left it
         Do("click Settings");
         var ui = Find<MasterUIManager>();
         Assert.True(ui.settingPanel.activeSelf);
