@@ -269,12 +269,20 @@ public class BattleJobTests
     [Fact]
     public void Job14_Camera_StartsAtMin_ZoomsInAndOutOverZoomDuration_StrongShakes_NewBoundsEachLoad()
     {
+        CameraControl camera;
+        CinemachineCameraOffset offset;
+        CinemachineRecomposer zoom;
+        CinemachineConfiner2D confiner;
+        void SceneRig(string scene)                                                 // each battle scene's own rig: at the min, with its bounds
+        {
+            camera = Object.FindObjectOfType<CameraControl>();
+            (offset, zoom, confiner) = (camera.GetComponent<CinemachineCameraOffset>(), camera.GetComponent<CinemachineRecomposer>(), camera.GetComponent<CinemachineConfiner2D>());
+            Assert.Equal((V.MinOffsetY, V.MinZoom), (offset.m_Offset.y, zoom.m_ZoomScale));
+            Assert.Equal(("CameraBounce", scene), (confiner.m_BoundingShape2D.name, Host.SceneOf(confiner.m_BoundingShape2D.gameObject)));
+        }
         Play(1, Train);
-        var camera = Object.FindObjectOfType<CameraControl>();
-        var (offset, zoom, confiner) = (camera.GetComponent<CinemachineCameraOffset>(), camera.GetComponent<CinemachineRecomposer>(), camera.GetComponent<CinemachineConfiner2D>());
-        Assert.Equal((V.MinOffsetY, V.MinZoom), (offset.m_Offset.y, zoom.m_ZoomScale));
+        SceneRig("Train");
         var bounds = confiner.m_BoundingShape2D;
-        Assert.Equal(("CameraBounce", "Train"), (bounds.name, Host.SceneOf(bounds.gameObject)));
         WalkTo(60);
         int strong = camera.strongImpulseSource.impulses;
         Do("press b");                                                              // a heavy slash: zoom in at its start
@@ -290,10 +298,7 @@ public class BattleJobTests
 
         Do("press escape;click BackToMenu;wait 2.5;click NewGame;wait 2");
         Assert.True(bounds == null);                                                // Train's is gone
-        camera = Object.FindObjectOfType<CameraControl>();                          // Main's own rig, at the min again
-        Assert.Equal((V.MinOffsetY, V.MinZoom), (camera.GetComponent<CinemachineCameraOffset>().m_Offset.y, camera.GetComponent<CinemachineRecomposer>().m_ZoomScale));
-        confiner = camera.GetComponent<CinemachineConfiner2D>();
-        Assert.Equal("Main", Host.SceneOf(confiner.m_BoundingShape2D.gameObject));
+        SceneRig("Main");
         Assert.Same(GameObject.FindGameObjectWithTag("Bounce").GetComponent<Collider2D>(), confiner.m_BoundingShape2D);
         NoErrors();
     }

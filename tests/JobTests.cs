@@ -28,7 +28,7 @@ public class JobTests
     static void NoErrors() => Assert.DoesNotContain(log, line => line != null && line.Contains("Exception"));
 
     static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
-    static float Db() { (Find<AudioManager>() ? Find<AudioManager>().mixer : Find<MasterAudioManager>().mixer).GetFloat("MasterVolume", out float db); return db; }
+    static float Db() { (Find<AudioManager>()?.mixer ?? Find<MasterAudioManager>().mixer).GetFloat("MasterVolume", out float db); return db; }
     static string Clip(AudioSource s) => s.isPlaying ? s.clip.name : "-";
     static string[] Loaded() => Host.LoadedScenes.ToArray();
 
@@ -91,7 +91,7 @@ public class JobTests
     public void Job3_Settings_SliderShowsMixerVolume_SetHalfGivesMinus30Db()
     {
         Start(3);
-        Find<MasterAudioManager>().mixer.SetFloat("MasterVolume", -40);       // as an earlier change left it
+        Find<MasterAudioManager>().mixer.SetFloat("MasterVolume", -40); // as an earlier change left it
         Do("click Settings");
         var ui = Find<MasterUIManager>();
         Assert.True(ui.settingPanel.activeSelf);
