@@ -25,7 +25,7 @@ public static class Scenes
     public static class Values
     {
         // Layers of the project settings (the collision matrix is set in Register).
-        public const int Ground = 6, Sensor = 7, Bounce = 8, Outside = 9, Feet = 10, Hitbox = 11;
+        public const int Ground = 6, Sensor = 7, Bounce = 8, Outside = 9, Feet = 10, Hitbox = 11, Player = 12;
 
         // Level: boxes by centre and size; the ground runs from -800 to 800, an Outside trigger zone beyond ±700.
         public static readonly Vector2 GroundAt = new Vector2(0, -50), GroundSize = new Vector2(1600, 100), BounceAt = new Vector2(0, 250), BounceSize = new Vector2(2000, 900);
@@ -45,9 +45,10 @@ public static class Scenes
         public const float PlayerHealth = 100, WalkSpeed = 60, RunSpeed = 120, JumpForce = 125, EvadeForce = 120, AppelForce = 100, HurtForce = 60;
         // Enemy (WuKong2): runs from 100 units, walks from 80, backs off within 50, combos under 80.
         public const float EnemyHealth = 300, EnemyWalk = 50, EnemyRun = 100, EnemyHurtForce = 40, EnemyEvadeForce = 80, EnemyAppelForce = 60;
+        // It sees the player's body in front of it across the whole ground.
         public static readonly Vector2 EnemyCheckSize = new Vector2(60, 70);
-        public const float EnemyCheckDistance = 60;
-        public const int EnemyAttackLayer = 1 << 0;        // the gizmo's attackLayer: the bodies' Default layer
+        public const float EnemyCheckDistance = 1400;
+        public const int EnemyAttackLayer = 1 << Player;
 
         // Sensors and spells as (centre x, width, height); the ding mark shows this far above the frozen one.
         public static readonly Vector3 ParryBox = new Vector3(20, 40, 70), DodgeSensor = new Vector3(0, 70, 80),
@@ -215,7 +216,6 @@ public static class Scenes
         (audio.volumeEvent, audio.pauseEvent, audio.syncVolumeEvent, audio.mixer) = (s.volume, s.pause, s.syncVolume, s.mixer);
         AudioSource Source(string name) => Obj(name, audio.transform).AddComponent<AudioSource>();
         (audio.BGMSource, audio.PlayerFXSource, audio.EnemyFXSource, audio.UIFXSource) = (Source("BGM"), Source("PlayerFX"), Source("EnemyFX"), Source("UIFX"));
-        audio.BGMSource.clip = s.music;
         audio.BGMSource.volume = V.BgmVolume;
 
         var rig = Obj("CameraControl");
@@ -236,6 +236,7 @@ public static class Scenes
 
         // ---- the player ----
         var p = Actor("Player", "Player", V.PlayerStart, V.PlayerHealth, s);
+        p.layer = V.Player;
         var (pBody, pData, pAnim) = (p.GetComponent<BoxCollider2D>(), p.GetComponent<Data>(), p.GetComponent<Animator>());
         p.AddComponent<SolidStone>();
         var pAudio = p.AddComponent<PlayerAudio>();

@@ -27,6 +27,8 @@ public class AlphaController : MonoBehaviour
     {
         if (canFade)
         {
+            // One fade coroutine per request; it runs the fade and the restore on its own.
+            canFade = false;
             StartCoroutine(StartFadeAlpha());
         }
     }

@@ -13,8 +13,8 @@ public class AttackFinish : StateMachineBehaviour
     public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
         // Modulo 1 keeps only the progress within the current loop, so a looping clip at 2.96
-        // reads as 0.96.
-        float normalizedTime = stateInfo.normalizedTime % 1;
+        // reads as 0.96; a clip that does not loop keeps its time past 1.
+        float normalizedTime = stateInfo.loop ? stateInfo.normalizedTime % 1 : stateInfo.normalizedTime;
 
         if (_character.isHeavyAttack == false)
         {

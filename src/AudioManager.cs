@@ -100,6 +100,7 @@ public class AudioManager : MonoBehaviour
 
     private void OnBGMEvent(AudioClip clip)
     {
+        BGMSource.clip = clip;
         BGMSource.Play();
         // Music starts at once and ramps from 0.1 to 0.5 over 0.3 seconds, in scaled time, unlike
         // the fade-out.

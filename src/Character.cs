@@ -82,8 +82,10 @@ public class Character : MonoBehaviour
 
     private void Update()
     {
-        // A held mobile move or run button stands in for the keyboard's direction.
-        inputDirection = mobileDirection.x != 0 ? mobileDirection : inputControl.PlayerInput.Move.ReadValue<Vector2>();
+        // A held mobile move or run button stands in for the keyboard's direction and keeps the
+        // speed it set.
+        if (mobileDirection.x != 0) { inputDirection = mobileDirection; return; }
+        inputDirection = inputControl.PlayerInput.Move.ReadValue<Vector2>();
         // Running needs both the run input above 0.1 and nonzero horizontal input, so holding run
         // while standing still stays walking.
         isRunning = inputControl.PlayerInput.Run.ReadValue<float>() > 0.1f && inputDirection.x != 0;
@@ -135,8 +137,7 @@ public class Character : MonoBehaviour
     }
     
     /// <summary>
-    /// Mobile buttons only set mobileDirection and speed; Update resets currentSpeed from keyboard
-    /// input every frame, so these values last until the next Update.
+    /// Mobile buttons set mobileDirection and speed; Update keeps them while a button is held.
     /// </summary>
     public void Move_Right()//移动端右移控制
     {

@@ -10,7 +10,9 @@ public class DodgeFinish : StateMachineBehaviour
         _data = animator.GetComponent<Data>();
         _character = animator.GetComponent<Character>();
 
-        // Invulnerability covers the whole dodge state and is lifted only on exit.
+        // Invulnerability covers the whole dodge state: Data.Update counts it down from the state's
+        // length, and the exit lifts it.
+        _data.invulnerableCounter = stateInfo.length;
         _data.invulnerable = true;
     }
 

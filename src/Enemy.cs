@@ -161,9 +161,9 @@ public class Enemy : MonoBehaviour
     /// </returns>
     public bool FoundPlayer()
     {
-        // Casts from the enemy's own position toward world left only, ignoring facing and layer
-        // mask. The result converts to true whenever anything is hit.
-        return Physics2D.Raycast(transform.position, Vector2.left);
+        // Casts a checkSize box from centerOffset in the facing direction, up to checkDistance, and
+        // hits only attackLayer.
+        return Physics2D.BoxCast(transform.position + (Vector3)centerOffset, checkSize, 0, new Vector2(faceDir, 0), checkDistance, attackLayer);
     }
 
     /// <summary>
@@ -224,13 +224,12 @@ public class Enemy : MonoBehaviour
             isHurt = true;
             //切换状态 如果仍然是同一个状态的话，会出现状态内攻击效果重复触发，出现防御效果。
             multiAttackEffect.Invoke(99,5);
-            // player is null-checked here but not on the next test, so a null player throws when
-            // it is not a heavy hit.
+            // With no player assigned, the hit counts as not heavy.
             if (player != null && player.isHeavyAttack)
             {
                 cameraShakeEvent.HeavyAttackRaisedEvent();
             }
-            if (!player.isHeavyAttack)
+            if (player == null || !player.isHeavyAttack)
             {
                 CameraZoomOut();
             }

@@ -210,7 +210,7 @@ public class EnemyComboState : BaseState
     /// <returns></returns>
     private bool ShouldInterruptCombo()
     {
-        // Because FoundPlayer is included, losing the raycast hit ends the combo as well as
+        // Because FoundPlayer is included, losing the cast hit ends the combo as well as
         // getting hurt.
         return currentEnemy.isDead || currentEnemy.isHurt || !currentEnemy.FoundPlayer()||currentEnemy.isFrozen;
     }

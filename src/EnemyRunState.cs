@@ -90,6 +90,11 @@ public class EnemyRunState : BaseState
                 }
             }
         }
+        else
+        {
+            // 未发现玩家
+            currentEnemy.SwitchState(NPCstate.idle);
+        }
     }
 
     public override void PhyscisUpdate()

@@ -96,7 +96,8 @@ public class SliderTouchArea : MonoBehaviour
         // 应用灵敏度和范围限制
 
         normalizedValue *= sensitivity;
-
+        // The +0.5 shifts the centred range into 0 to 1; a touch at the exact centre gives 0.5.
+        normalizedValue += 0.5f;
 
         float newValue;
         if(_slider.direction == Slider.Direction.LeftToRight)
@@ -112,11 +113,9 @@ public class SliderTouchArea : MonoBehaviour
         // 更新滑块值（仅在变化时更新）
         if (!Mathf.Approximately(newValue, _lastValue))
         {
-            Debug.Log(newValue + 0.5f);
-            // The +0.5 shifts the centred range into 0 to 1. A touch at the exact centre gives 0 +
-            // 0.5 = 0.5. _lastValue stores the value before this shift.
-            _slider.value = newValue + 0.5f;
-            OnValueChanged?.Invoke(newValue + 0.5f);
+            Debug.Log(newValue);
+            _slider.value = newValue;
+            OnValueChanged?.Invoke(newValue);
             _lastValue = newValue;
         }
     }

@@ -28,6 +28,7 @@ public class Spawner : MonoBehaviour
     public Transform spawnPoint;
     private List<GameObject> spawnedChildren = new List<GameObject>();
     private Vector3 currentSpacing;
+    private Coroutine clearComboRoutine;
     public Vector3 spacing;      // 节点间的间距
     public float moveDuration;   // 移动持续时间
 
@@ -152,8 +153,10 @@ public class Spawner : MonoBehaviour
                         combo++;
                         break;
                 }
-                // Starts even if the tag matched no case and combo stayed 0.
-                StartCoroutine(WaitClearCombo());
+                // Starts even if the tag matched no case and combo stayed 0. An earlier window's
+                // reset is stopped first, so it cannot clear this combo.
+                if (clearComboRoutine != null) StopCoroutine(clearComboRoutine);
+                clearComboRoutine = StartCoroutine(WaitClearCombo());
             }
             else
             {

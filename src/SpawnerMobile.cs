@@ -29,6 +29,7 @@ public class SpawnerMobile : MonoBehaviour
     public Transform spawnPoint;
     public float pixelSpacing = -140f;
     Vector3 currentSpacing;
+    Coroutine clearComboRoutine;
     public Vector3 spacing;
     public float moveDuration;
 
@@ -169,8 +170,10 @@ public class SpawnerMobile : MonoBehaviour
                         break;
                 }
                 // The reset coroutine starts even when the tag matched no case, so an unmatched
-                // parry still starts a timer.
-                StartCoroutine(WaitClearCombo());
+                // parry still starts a timer. An earlier reset is stopped, so it cannot clear this
+                // combo.
+                if (clearComboRoutine != null) StopCoroutine(clearComboRoutine);
+                clearComboRoutine = StartCoroutine(WaitClearCombo());
 
             }
             else

@@ -67,9 +67,8 @@ public class TouchAreaController : MonoBehaviour
             Debug.Log($"手指 {finger.index} 抬起，停止移动");
             canceltouchEvent.Invoke();
         }
-        // isPerform is cleared on any finger lift, even one that started outside this area, so
-        // repeat events stop for the other fingers still held.
-        isPerform = false;
+        // Repeat events go on while any finger that started in this area is still held.
+        isPerform = _activeFingers.Count > 0;
     }
 
     void Update()

@@ -66,9 +66,8 @@ public class UITouchAreaController : MonoBehaviour
             Debug.Log($"手指 {finger.index} 抬起，停止移动");
             canceltouchEvent.Invoke();
         }
-        // Any finger lift stops the per-frame events, including a lift from a finger that never
-        // started inside this area.
-        isPerform = false;
+        // Repeat events go on while any finger that started in this area is still held.
+        isPerform = _activeFingers.Count > 0;
     }
 
     void Update()

@@ -12,6 +12,7 @@ namespace UnityEngine
     {
         public float normalizedTime;
         public float length;
+        public bool loop;
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject
@@ -85,7 +86,7 @@ namespace UnityEngine
             if (states.Count > 0) Enter(states[0], 0);
         }
 
-        AnimatorStateInfo Info => new AnimatorStateInfo { normalizedTime = NormalizedTime, length = current.length };
+        AnimatorStateInfo Info => new AnimatorStateInfo { normalizedTime = NormalizedTime, length = current.length, loop = current.loop };
 
         void Enter(AnimatorState s, float normalizedTime)
         {

@@ -1,5 +1,5 @@
 // Stand-in for Unity's 2D physics: bodies with velocity and gravity that land on static ground,
-// axis-aligned box colliders, trigger messages, a layer collision matrix, Raycast and OverlapCircle.
+// axis-aligned box colliders, trigger messages, a layer collision matrix, Raycast, BoxCast and OverlapCircle.
 // Plain and small: no rotation, no collision response between bodies.
 using System;
 using System.Collections.Generic;
@@ -126,13 +126,19 @@ namespace UnityEngine
         }
 
         /// <summary>A collider holding the origin counts as hit at distance 0, as in Unity.</summary>
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
+            BoxCast(origin, Vector2.zero, 0, direction, distance, layerMask);
+
+        /// <summary>Sweeps an axis-aligned box of the given size (the angle is not used): a ray against
+        /// each collider grown by half the box.</summary>
+        public static RaycastHit2D BoxCast(Vector2 origin, Vector2 size, float angle, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             var best = new RaycastHit2D { distance = float.PositiveInfinity };
             var d = direction.normalized;
             foreach (var c in Colliders().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0))
             {
                 var (min, max) = c.Bounds;
+                (min, max) = (min - size / 2, max + size / 2);
                 float t0 = 0, t1 = distance;
                 bool hit = Slab(origin.x, d.x, min.x, max.x, ref t0, ref t1) && Slab(origin.y, d.y, min.y, max.y, ref t0, ref t1);
                 if (hit && t0 < best.distance) best = new RaycastHit2D { collider = c, distance = t0, point = origin + d * t0 };

@@ -95,7 +95,7 @@ public class BattleJobTests
         Assert.True(Until(() => Time.timeScale == 1, 1));
         Assert.InRange(Time.unscaledTime - parried, 0.28f, 0.33f);                  // 0.3 s of real time
         Until(() => (faded = Math.Min(faded, Tint(p).a)) < 0, 1.5f);               // watch the sprite for 1.5 s
-        Assert.InRange(faded, V.MinAlpha, 0.9f);                                    // it faded, and came back
+        Assert.Equal(V.MinAlpha, faded, 3);                                         // it faded to minAlpha, and came back
         Assert.Equal(1, Tint(p).a);
         Assert.True(Until(() => !p.data.isParry, V.ParryTime));                   // held until globelParryTime
         Assert.InRange(Time.unscaledTime - parried, V.ParryTime - 0.05f, V.ParryTime + 0.05f);

@@ -180,6 +180,8 @@ public class JobTests
         Assert.Equal(("perfect-dodge", "wk_perfect_dodge"), (anim.CurrentState, Clip(fx)));
         Assert.True(p.isPerfectDodge);
         Assert.Equal(100, p.data.currentHealth);
+        Do("wait 0.6");
+        Assert.True(anim.CurrentState == "perfect-dodge" && p.data.invulnerable);  // for the whole dodge
         NoErrors();
     }
 
@@ -315,6 +317,10 @@ public class JobTests
         Assert.Equal((-V.RunSpeed, true), (p.rb.velocity.x, p.isRunning));
         Do("lift", "wait 0.1");
         Assert.Equal(0, p.rb.velocity.x);
+        p.Run_Right();                                                   // the button's call made before Character.Update
+        Do("wait 0.1");
+        Assert.Equal(V.RunSpeed, p.rb.velocity.x);
+        p.CancelMove();
         Do("touch 1770 200", "lift", "wait 0.2");                        // Jump
         Assert.True(p.rb.velocity.y > 0);
         Do("wait 1.5", "touch 1520 200", "lift");                        // Evade
@@ -334,6 +340,12 @@ public class JobTests
         Do("touch 960 400", "lift");                                     // the volume slider's centre
         Assert.Equal(0.5f, ui.volumeSlider.value, 3);
         Assert.Equal(-30, Db(), 3);
+        Scenes.Set(ui.volumeSlider.GetComponent<SliderTouchArea>(), "clampValue", true);
+        Do("touch 835 400", "lift");                                     // a quarter in from the left
+        Assert.Equal(0.25f, ui.volumeSlider.value, 3);
+        ui.volumeSlider.direction = UnityEngine.UI.Slider.Direction.RightToLeft;
+        Do("touch 835 400", "lift");                                     // mirrored
+        Assert.Equal(0.75f, ui.volumeSlider.value, 3);
         Do("touch 960 740", "lift", "wait 0.1");                         // Resume
         Assert.False(ui.pausePanel.activeSelf);
         Assert.Equal(1, Time.timeScale);

@@ -275,7 +275,7 @@ public class RulesTests
         var got = new List<(int, int)>();
         var row = Row(type, got);
         dynamic s = row;
-        Fill(row, "slash", "slash");
+        Fill(row, "slash", "slash", "slash", "slash", "slash");
         var tip = (GameObject)s.comboTip;
         s.Check(1, true);
         Time.timeScale = 0;                 // paused: the window still closes
@@ -286,7 +286,13 @@ public class RulesTests
         Assert.Equal(0, (int)s.combo);
         Assert.False(tip.activeSelf);
         s.Check(1, true);
-        Assert.Equal(new[] { (6, 1), (6, 1) }, got);
+        Host.Run(1);
+        s.Check(1, true);                   // Guard2 ends that combo
+        Host.Run(1);
+        s.Check(1, true);                   // a new one, 2 s into the earlier window
+        Host.Run(2.1f);
+        Assert.Equal(1, (int)s.combo);      // the earlier window's reset does not clear it
+        Assert.Equal(new[] { (6, 1), (6, 1), (7, 1), (6, 1) }, got);
     }
 
     // ---------------- PlayerDamageMultiplier ----------------
@@ -404,7 +410,6 @@ public class RulesTests
         Transform target = null;
         Rig.Build(() =>
         {
-            // Its own box holds the raycast's origin, so FoundPlayer is true.
             var go = new GameObject("WuKong2", typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(Animator), typeof(PhysicsCheck)) { tag = "Enemy" };
             go.GetComponent<Rigidbody2D>().gravityScale = 0;
             go.GetComponent<Animator>().AddState("idle", 1, true);
@@ -413,9 +418,10 @@ public class RulesTests
             audio.enemyAudioEvent = audio.playerAudioEvent = Rig.Sound(new List<string>());
             e = go.AddComponent<WuKong2>();
             e.walkSpeed = 10;
-            target = new GameObject("Target").transform;
+            // The target's box is on the layer the enemy looks for, in sight on its right.
+            target = new GameObject("Target", typeof(BoxCollider2D)) { layer = 3 }.transform;
             target.position = new Vector3(distance, 0);
-            e.target = target;
+            (e.target, e.attackLayer, e.checkSize, e.checkDistance) = (target, 1 << 3, new Vector2(10, 10), 200);
         });
         return (e, target);
     }
@@ -452,6 +458,32 @@ public class RulesTests
         target.position = e.transform.position + new Vector3(70, 0);
         Host.Run(0.35f);
         Assert.Equal("EnemyIdleState", State(e));
+        Rig.NoErrors();
+    }
+
+    [Fact]
+    public void EnemyRun_GoesIdleAndStopsWhenThePlayerIsBehindIt_AndStaysIdleWhileItIs()
+    {
+        var (e, target) = Boss(120);
+        Host.Run(0.7f);
+        Assert.Equal("EnemyRunState", State(e));
+        target.position = e.transform.position - new Vector3(60, 0);
+        Host.Run(0.1f);
+        Assert.Equal(("EnemyIdleState", 0f, false), (State(e), e.rb.velocity.x, e.anim.GetBool("runFront")));
+        Host.Run(1);
+        Assert.Equal("EnemyIdleState", State(e));
+        Rig.NoErrors();
+    }
+
+    [Fact]
+    public void EnemyHit_WithNoPlayerAssigned_GoesToHurtAndZoomsOut()
+    {
+        var (e, target) = Boss(60);
+        var sizes = new List<int>();
+        e.cameraSizeChange.AddListener(sizes.Add);
+        e.OnTakeDamage(target);
+        Assert.Equal("EnemyHurtState", State(e));
+        Assert.Equal(new[] { 2 }, sizes);
         Rig.NoErrors();
     }
 
