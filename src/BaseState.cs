@@ -1,6 +1,6 @@
 /// <summary>
 /// One state of the enemy's state machine. Enemy calls OnEnter when it switches to the state,
-/// LogicUpdate from Update, PhyscisUpdate from FixedUpdate, and OnExit when it leaves.
+/// LogicUpdate from Update, PhysicsUpdate from FixedUpdate, and OnExit when it leaves.
 /// </summary>
 public abstract class BaseState
 {
@@ -8,6 +8,6 @@ public abstract class BaseState
 
     public abstract void OnEnter(Enemy enemy);
     public abstract void LogicUpdate();
-    public abstract void PhyscisUpdate();
+    public abstract void PhysicsUpdate();
     public abstract void OnExit();
 }

@@ -49,7 +49,7 @@ public class CameraControl : MonoBehaviour
 
     private void OnAfterLoadedEvent()
     {
-        GetNewCameraBounce();
+        GetNewCameraBounds();
     }
 
     private void OnDisable()
@@ -127,10 +127,10 @@ public class CameraControl : MonoBehaviour
         cameraOffset2D.m_Offset = new Vector3(0, minOffsetY, 0);
         recomposer2D.m_ZoomScale = minZoomScale;
 
-        GetNewCameraBounce();
+        GetNewCameraBounds();
     }
 
-    private void GetNewCameraBounce()
+    private void GetNewCameraBounds()
     {
         // Only the first object tagged Bounce is used. If there is none, the previous bounds stay.
         var obj = GameObject.FindGameObjectWithTag("Bounce");

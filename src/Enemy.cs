@@ -122,7 +122,7 @@ public class Enemy : MonoBehaviour
 
     private void FixedUpdate()
     {
-        currentState.PhyscisUpdate();
+        currentState.PhysicsUpdate();
     }
 
     private void OnDisable()
@@ -134,7 +134,7 @@ public class Enemy : MonoBehaviour
     /// 敌对进行转身 
     /// </summary>
     /// <param name="target">攻击目标</param>
-    public void FilpTo(Transform target)
+    public void FlipTo(Transform target)
     {
         //判断攻击目标方位 ，进行反转 
         if (target != null && (isHurt == false && !isDead))

@@ -73,7 +73,7 @@ public class EnemyAttackState : BaseState
     }
 
 
-    public override void PhyscisUpdate()
+    public override void PhysicsUpdate()
     {
     }
 

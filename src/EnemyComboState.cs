@@ -94,7 +94,7 @@ public class EnemyComboState : BaseState
             currentStep++; // 进入下一步
             // Re-aim after each step, but playerDir is not recomputed, so forces still use the
             // direction from entry.
-            currentEnemy.FilpTo(currentEnemy.target);
+            currentEnemy.FlipTo(currentEnemy.target);
         }
         // 所有步骤完成
         currentEnemy.SwitchState(NPCstate.idle);
@@ -282,5 +282,5 @@ public class EnemyComboState : BaseState
         currentEnemy.anim.SetBool("runBack", false);
     }
 
-    public override void PhyscisUpdate() { }
+    public override void PhysicsUpdate() { }
 }

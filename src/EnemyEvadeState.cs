@@ -50,12 +50,12 @@ public class EnemyEvadeState : BaseState
         if (!currentEnemy.isEvade)
         {
             currentEnemy.anim.SetBool("isEvade",false);
-            currentEnemy.FilpTo(currentEnemy.target);
+            currentEnemy.FlipTo(currentEnemy.target);
             currentEnemy.SwitchState(NPCstate.idle);
         }
     }
 
-    public override void PhyscisUpdate()
+    public override void PhysicsUpdate()
     {
     }
     

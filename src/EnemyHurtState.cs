@@ -46,7 +46,7 @@ public class EnemyHurtState : BaseState
         }
     }
 
-    public override void PhyscisUpdate()
+    public override void PhysicsUpdate()
     {
     }
 

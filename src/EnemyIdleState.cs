@@ -62,7 +62,7 @@ public class EnemyIdleState : BaseState
 
                 // Distance bands: 100 or more runs, 80 to under 100 moves, and below 80 combos. A
                 // distance of 90 units gives move.
-                currentEnemy.FilpTo(currentEnemy.target);
+                currentEnemy.FlipTo(currentEnemy.target);
 
                 // 智能决策：根据距离和概率切换行为
                 if (distance >= 100f)
@@ -93,7 +93,7 @@ public class EnemyIdleState : BaseState
         }
     }
 
-    public override void PhyscisUpdate() { }
+    public override void PhysicsUpdate() { }
 
     public override void OnExit()
     {

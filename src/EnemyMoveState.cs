@@ -81,7 +81,7 @@ public class EnemyMoveState : BaseState
                 decisionTimer = decisionInterval; // 重置计时器
 
                 // 转向玩家
-                currentEnemy.FilpTo(currentEnemy.target);
+                currentEnemy.FlipTo(currentEnemy.target);
 
 
                 // Distance bands: 50 or less backs off, above 50 up to 80 goes idle to attack,
@@ -130,7 +130,7 @@ public class EnemyMoveState : BaseState
         }
     }
 
-    public override void PhyscisUpdate()
+    public override void PhysicsUpdate()
     {
         if (currentEnemy.target == null)
             return;

@@ -70,7 +70,7 @@ public class EnemyRunState : BaseState
 
                 // The enemy turns toward the target before the wall check, so a wall contact below
                 // overrides this facing.
-                currentEnemy.FilpTo(currentEnemy.target);
+                currentEnemy.FlipTo(currentEnemy.target);
 
                 
                 // 智能决策：根据距离和概率切换行为
@@ -97,7 +97,7 @@ public class EnemyRunState : BaseState
         }
     }
 
-    public override void PhyscisUpdate()
+    public override void PhysicsUpdate()
     {
         // 确保目标存在
         if (currentEnemy.target == null)

@@ -50,7 +50,7 @@ public class TouchAreaController : MonoBehaviour
         {// 核心逻辑：只在Image区域内触发
 
             Debug.Log("触摸在Image区域内！触发逻辑");
-            YourCustomFunction();
+            InvokeTouchEvent();
             // 记录手指位置
             _activeFingers[finger.index] = finger.screenPosition;
 
@@ -94,7 +94,7 @@ public class TouchAreaController : MonoBehaviour
         return _touchAreaRect.rect.Contains(localPoint);
     }
 
-    void YourCustomFunction()
+    void InvokeTouchEvent()
     {
         Debug.Log("执行核心逻辑");
         touchEvent.Invoke();
