@@ -224,7 +224,7 @@ public class Data : MonoBehaviour
         {
             // Reached only when health stays above zero; health 30 taking damage 30 goes to the
             // death branch instead. Hits of 20 or more thaw a frozen target.
-            if ((attacker.Damage) >= 20 && isFrozen)
+            if (attacker.Damage >= 20 && isFrozen)
             {
                 //被强重击打直接解冻
                     anim.speed = 1;

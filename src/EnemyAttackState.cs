@@ -18,9 +18,6 @@ public class EnemyAttackState : BaseState
         {
             return;
         }
-        float playerEnemyDistance = Vector2.Distance(currentEnemy.transform.position, currentEnemy.target.transform.position);
-        Vector2 playerDir = (currentEnemy.target.transform.position - currentEnemy.transform.position).normalized;
-
 
 
         // Set before the random pick, so every attack variant is treated as heavy, which makes

@@ -228,7 +228,7 @@ public class EnemyComboState : BaseState
     private void InitializeComboLogic(Enemy enemy)
     {
         if (enemy.target == null) return;
-        // Unnormalized 3D difference. Including z changes the direction slightly when the z values
+        // Normalized 3D difference. Including z changes the direction slightly when the z values
         // differ.
         playerDir = (enemy.target.transform.position - enemy.transform.position).normalized;
     }

@@ -25,9 +25,6 @@ public class EnemyEvadeState : BaseState
 
             if (currentEnemy.target == null|| currentEnemy.isHurt)
                 return;
-            // 计算闪避方向（远离玩家）
-            Vector2 playerDir = (currentEnemy.target.transform.position - currentEnemy.transform.position).normalized;
-
             // 根据玩家位置决定闪避动画
             currentEnemy.anim.SetBool("isEvade", true);
 

@@ -19,7 +19,6 @@ public class EnemyHurtState : BaseState
         currentEnemy.isAttack = false;
         currentEnemy.isEvade = false;
         currentEnemy.isSpell = false;
-        currentEnemy.isEvade = false;
         currentEnemy.anim.SetBool("isAttack", false);
         currentEnemy.anim.ResetTrigger("slash");
         currentEnemy.anim.ResetTrigger("stand");

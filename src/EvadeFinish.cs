@@ -14,11 +14,6 @@ public class EvadeFinish : StateMachineBehaviour
         _data.invulnerable = true;
     }
 
-    public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
-    {
-        float normalizedTime = stateInfo.normalizedTime % 1;
-    }
-
     public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
         _character.isEvade = false;

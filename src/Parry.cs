@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Playables;
 
 /// <summary>
 /// Both checks run on every trigger. Each one only plays parry audio; neither deals damage nor

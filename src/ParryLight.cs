@@ -27,7 +27,7 @@ public class ParryLight : MonoBehaviour
             isEffectActive = false;
         }
 
-        if(isEffectActive == false & isParry == true)
+        if(isEffectActive == false && isParry == true)
         {
             lightTip.enabled = true;
             isEffectActive = true;

@@ -10,7 +10,7 @@ public class PlayerDamageMultiplier : MonoBehaviour
     public Attack slashGuard2;
 
     [Header("原始伤害值")]
-    private int originalSlashDamage;
+    private int originalSlashGuard2Damage;
     private int originalStandDamage;
     private int originalJabDamage;
     private int originalNormalSlashDamage;
@@ -31,7 +31,7 @@ public class PlayerDamageMultiplier : MonoBehaviour
     {
         if (isOriginalDamagesCached) return;
 
-        originalSlashDamage = slashGuard2.Damage;
+        originalSlashGuard2Damage = slashGuard2.Damage;
         originalStandDamage = standAttack.Damage;
         originalJabDamage = jabAttack.Damage;
         originalNormalSlashDamage = normalSlashAttack.Damage;
@@ -45,7 +45,7 @@ public class PlayerDamageMultiplier : MonoBehaviour
     /// </summary>
     private void ApplyDamageMultiplier(float multiplier)
     {
-        slashGuard2.Damage = (int)(originalSlashDamage * multiplier);
+        slashGuard2.Damage = (int)(originalSlashGuard2Damage * multiplier);
         standAttack.Damage = (int)(originalStandDamage * multiplier);
         jabAttack.Damage = (int)(originalJabDamage * multiplier);
         normalSlashAttack.Damage = (int)(originalNormalSlashDamage * multiplier);
@@ -55,7 +55,7 @@ public class PlayerDamageMultiplier : MonoBehaviour
     {
         yield return new WaitForSeconds(delay);
 
-        slashGuard2.Damage = originalSlashDamage;
+        slashGuard2.Damage = originalSlashGuard2Damage;
         standAttack.Damage = originalStandDamage;
         jabAttack.Damage = originalJabDamage;
         normalSlashAttack.Damage = originalNormalSlashDamage;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.InputSystem.EnhancedTouch;
-using Touch = UnityEngine.InputSystem.TouchPhase;
 
 /// <summary>
 /// Drives the slider from touch using the Enhanced Touch API. Only one finger controls it at a

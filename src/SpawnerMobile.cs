@@ -245,7 +245,7 @@ public class SpawnerMobile : MonoBehaviour
             }
         }
 
-        // 3. 销毁匹配的球体
+        // 销毁匹配的球体
         List<int> sortedIndices = new List<int>(indicesToCheck);
         
         // Indices are handled in descending order so that RemoveAt on a higher index does not
@@ -279,7 +279,7 @@ public class SpawnerMobile : MonoBehaviour
 
         
 
-        // 4. 队列整体左移
+        // 队列整体左移
         UpdateQueuePositions();
     }
 
