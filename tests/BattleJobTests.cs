@@ -1,4 +1,4 @@
-// Jobs 9-15 and 17 of issue 5, one test each, played through the example host as a player would:
+// The battle jobs, one test each, played through the example host as a player would:
 // Session.Start(seed), typed commands, then a look at the game's own components or the `show` text.
 #if UNITY_STANDALONE_WIN
 using System;
@@ -84,7 +84,7 @@ public class BattleJobTests
     }
 
     [Fact]
-    public void Job9_Parry_SlowsTime_LightsUp_Fades_ThenTheSkillKeysGiveGuard1AndGuard2()
+    public void Parry_SlowsTime_LightsUp_Fades_ThenTheSkillKeysGiveGuard1AndGuard2()
     {
         Play(1, Train);
         var (p, light, tip) = (P, Object.FindObjectOfType<ParryLight>().lightTip, Object.FindObjectOfType<Spawner>().comboTip);
@@ -119,7 +119,7 @@ public class BattleJobTests
     }
 
     [Fact]
-    public void Job10_Spells_DingFreezesTheEnemyUntilFrozeDuration_StoneTurnsThePlayerDarkAndKnocksTheAttackerBack()
+    public void Spells_DingFreezesTheEnemyUntilFrozeDuration_StoneTurnsThePlayerDarkAndKnocksTheAttackerBack()
     {
         Play(1, Train);
         WalkTo(60);
@@ -160,7 +160,7 @@ public class BattleJobTests
     }
 
     [Fact]
-    public void Job11_EnemyAI_RunsWalksBacksOff_ThenCombosFromItsComboSet_AndAHitSendsItToHurtThenIdle()
+    public void EnemyAI_RunsWalksBacksOff_ThenCombosFromItsComboSet_AndAHitSendsItToHurtThenIdle()
     {
         Play(11, "click NewGame;wait 1.2");
         var (p, e) = (P, E);
@@ -208,7 +208,7 @@ public class BattleJobTests
     }
 
     [Fact]
-    public void Job12_Training_TheEnemyOnlyAttacksOnBNMAndTheButtons_AndHitsThePlayer()
+    public void Training_TheEnemyOnlyAttacksOnBNMAndTheButtons_AndHitsThePlayer()
     {
         Play(1, Train);
         var (p, e) = (P, E);
@@ -233,7 +233,7 @@ public class BattleJobTests
     }
 
     [Fact]
-    public void Job13_Sound_EachChannelPlaysOnItsSource_MusicFadesInToHalf_PauseVolumeReachesTheMixer()
+    public void Sound_EachChannelPlaysOnItsSource_MusicFadesInToHalf_PauseVolumeReachesTheMixer()
     {
         Play(1, "click NewGame;wait 2;press escape;click BackToMenu;wait 2.5");
         Assert.DoesNotContain(Host.Objects.SelectMany(g => g.GetComponents<AudioSource>()), s => s.isPlaying);   // silent in the menu
@@ -267,7 +267,7 @@ public class BattleJobTests
     }
 
     [Fact]
-    public void Job14_Camera_StartsAtMin_ZoomsInAndOutOverZoomDuration_StrongShakes_NewBoundsEachLoad()
+    public void Camera_StartsAtMin_ZoomsInAndOutOverZoomDuration_StrongShakes_NewBoundsEachLoad()
     {
         CameraControl camera;
         CinemachineCameraOffset offset;
@@ -311,7 +311,7 @@ public class BattleJobTests
     }
 
     [Fact]
-    public void Job15_Timer_ShowsMinutesSecondsMillisInUnscaledTime_AndRunsOnThroughAPause()
+    public void Timer_ShowsMinutesSecondsMillisInUnscaledTime_AndRunsOnThroughAPause()
     {
         Play(1, "click Train");                                                     // no enemy that ends the run
         Assert.True(Until(() => Object.FindObjectOfType<TimeManager>() != null, 3));
@@ -329,7 +329,7 @@ public class BattleJobTests
     }
 
     [Fact]
-    public void Job17_Exit_TheMenuButtonLogsQuitAndTheExampleEnds()
+    public void Exit_TheMenuButtonLogsQuitAndTheExampleEnds()
     {
         var (stdin, stdout) = (Console.In, Console.Out);
         var printed = new StringWriter();

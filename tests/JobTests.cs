@@ -1,4 +1,4 @@
-// One test per job of the game (issue 5), each played through the example host as a player would:
+// One test per job of the game, each played through the example host as a player would:
 // Session.Start(seed), then the typed commands, then a look at the game's own components.
 using System.Collections.Generic;
 using System.Linq;
@@ -37,7 +37,7 @@ public class JobTests
 
 #if UNITY_STANDALONE_WIN
     [Fact]
-    public void Job1_Start_MenuOverPersistent_NewGameSelected_FadeClear()
+    public void Start_MenuOverPersistent_NewGameSelected_FadeClear()
     {
         string show = Start(1, "show");
         Assert.Equal(new[] { "Persistent", "Menu" }, Loaded());
@@ -48,7 +48,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job2_SceneChanges_NewGameWithoutFade_MenuTrainGuideWithFade_RequestsDuringALoadDropped()
+    public void SceneChanges_NewGameWithoutFade_MenuTrainGuideWithFade_RequestsDuringALoadDropped()
     {
         Start(2, "click NewGame", "wait 0.6");
         var fade = Find<FadeCanvas>().fadeImage;
@@ -88,7 +88,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job3_Settings_SliderShowsMixerVolume_SetHalfGivesMinus30Db()
+    public void Settings_SliderShowsMixerVolume_SetHalfGivesMinus30Db()
     {
         Start(3);
         Find<MasterAudioManager>().mixer.SetFloat("MasterVolume", -40); // as an earlier change left it
@@ -104,7 +104,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job4_PauseAndGuide_EscapePausesWithSyncedSlider_GuideAndBack_EscapeResumes()
+    public void PauseAndGuide_EscapePausesWithSyncedSlider_GuideAndBack_EscapeResumes()
     {
         Start(4, "click NewGame", "wait 1.5");
         Find<AudioManager>().mixer.SetFloat("MasterVolume", -20);
@@ -126,7 +126,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job5_Moving_WalkFacesEnemy_RunFacesInput_JumpRisesLandsWithBothSounds()
+    public void Moving_WalkFacesEnemy_RunFacesInput_JumpRisesLandsWithBothSounds()
     {
         Start(5, "click Train", "wait 3", "hold d", "wait 0.3");
         var p = Find<Character>();
@@ -153,7 +153,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job6_EvadeCounterAndPerfectDodge()
+    public void EvadeCounterAndPerfectDodge()
     {
         Start(6, "click Train", "wait 3", "press k");
         var p = Find<Character>();
@@ -186,7 +186,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job7_BallSkills_RowFillsAndSlides_KeysTakeGroups_BoostSoundReading_Flower()
+    public void BallSkills_RowFillsAndSlides_KeysTakeGroups_BoostSoundReading_Flower()
     {
         Start(35, "click Train", "wait 2");
         var spawner = Find<Spawner>();
@@ -231,7 +231,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job8_HitsAndDeath_BothSidesHurt_EnemyDeathWins_PlayerDeathInOutsideIsGameOver()
+    public void HitsAndDeath_BothSidesHurt_EnemyDeathWins_PlayerDeathInOutsideIsGameOver()
     {
         Start(8, "click Train", "wait 3");
         Do(CloseIn);
@@ -285,7 +285,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job16_WindowsBuild_HidesTouchAreas_ShowsItsBallRowAndSkillNumbers()
+    public void WindowsBuild_HidesTouchAreas_ShowsItsBallRowAndSkillNumbers()
     {
         string list = Start(16, "click Train", "wait 3", "list");
         var ui = Find<UIManager>();
@@ -297,7 +297,7 @@ public class JobTests
     }
 #else
     [Fact]
-    public void Job16_Touch_BattleAreasOnlyWithoutPanel_UiAreasOnlyWithPanel_SliderSetsMixer()
+    public void Touch_BattleAreasOnlyWithoutPanel_UiAreasOnlyWithPanel_SliderSetsMixer()
     {
         Start(16, "click Train", "wait 2");
         var p = Find<Character>();
